@@ -52,7 +52,7 @@ namespace USBFT.ViewModel
                                     // "SYSTEM\A" with subkey "B" gives
                                     // "HKEY_LOCAL_MACHINE\SYSTEM\A\B".
                                     DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(("HKEY_LOCAL_MACHINE\\" + wpd + "\\" + cKey));
-                                    dTime.ToUniversalTime();
+                                    DateTime utc = dTime.ToUniversalTime();
 
                                     // A case-sensitive test on the key path picks the source
                                     // label. Any path containing "OLD" is tagged as Windows.old.
@@ -93,7 +93,7 @@ namespace USBFT.ViewModel
                                                 DescriptionEnum = description,
                                                 MFGEnum = mfg,
                                                 FriendlyNameEnum = friendlyname,
-                                                LastModifiedDateEnum = dTime.ToString(ViewModel.Instance.dateformat),
+                                                LastModifiedDateEnum = utc.ToString(ViewModel.Instance.dateformat),
                                                 SourceEnum = sourceenum
                                             });
                                         }));

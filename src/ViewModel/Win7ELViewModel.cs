@@ -93,12 +93,11 @@ namespace USBFT.ViewModel
                             // The lifetime comes from the XML, not the description, and is read
                             // from just after "lifetime=".
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
-                            // Skips the first character and takes a length equal to the last '}'
-                            // index plus one. The result runs from the second character to one
-                            // past the last '}' anywhere in the rest of the XML. For "'{X}'" the
-                            // last '}' is at 3, giving "{X}'". If that length runs past the end,
-                            // Substring throws and the event is dropped.
-                            string lifetime = timeSubstring.Substring(1, timeSubstring.LastIndexOf('}') + 1);
+                            // Skips the opening quote and ends at the first '}', so the lifetime
+                            // is the braces and what stands between them. For "'{X}' xmlns=..."
+                            // the first '}' is at 3, giving "{X}". Without a '}', Substring throws
+                            // and the event is dropped.
+                            string lifetime = timeSubstring.Substring(1, timeSubstring.IndexOf('}'));
                             // Read for each event, so changing the setting mid-run mixes local and
                             // UTC rows. The two branches differ only in which of the two times is
                             // formatted.
@@ -187,7 +186,7 @@ namespace USBFT.ViewModel
                             string disconnection = "Device Disconnected";
                             string substringDC = "lifetime=";
                             string timeSubstringDC = xml2100.Substring(xml2100.IndexOf(substringDC) + substringDC.Length);
-                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.LastIndexOf('}') + 1);
+                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -271,7 +270,7 @@ namespace USBFT.ViewModel
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
-                            string lifetime = timeSubstring.Substring(1, timeSubstring.LastIndexOf('}') + 1);
+                            string lifetime = timeSubstring.Substring(1, timeSubstring.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -346,7 +345,7 @@ namespace USBFT.ViewModel
                             string disconnection = "Device Disconnected";
                             string substringDC = "lifetime=";
                             string timeSubstringDC = xml2100.Substring(xml2100.IndexOf(substringDC) + substringDC.Length);
-                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.LastIndexOf('}') + 1);
+                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -428,7 +427,7 @@ namespace USBFT.ViewModel
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
-                            string lifetime = timeSubstring.Substring(1, timeSubstring.LastIndexOf('}') + 1);
+                            string lifetime = timeSubstring.Substring(1, timeSubstring.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -502,7 +501,7 @@ namespace USBFT.ViewModel
                             string disconnection = "Device Disconnected";
                             string substringDC = "lifetime=";
                             string timeSubstringDC = xml2100.Substring(xml2100.IndexOf(substringDC) + substringDC.Length);
-                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.LastIndexOf('}') + 1);
+                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -586,7 +585,7 @@ namespace USBFT.ViewModel
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
-                            string lifetime = timeSubstring.Substring(1, timeSubstring.LastIndexOf('}') + 1);
+                            string lifetime = timeSubstring.Substring(1, timeSubstring.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -661,7 +660,7 @@ namespace USBFT.ViewModel
                             string disconnection = "Device Disconnected";
                             string substringDC = "lifetime=";
                             string timeSubstringDC = xml2100.Substring(xml2100.IndexOf(substringDC) + substringDC.Length);
-                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.LastIndexOf('}') + 1);
+                            string lifetimeDC = timeSubstringDC.Substring(1, timeSubstringDC.IndexOf('}'));
                             if (ViewModel.Instance.LocalChecked == true)
                             {
                                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
