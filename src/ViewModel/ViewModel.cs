@@ -40,6 +40,7 @@ namespace USBFT.ViewModel
         }
 
         public USBSTORViewModel USBSTORViewModel { get; } = new USBSTORViewModel();
+        public MountedDevicesViewModel MountedDevicesViewModel { get; } = new MountedDevicesViewModel();
         public MountPoints2ViewModel MountPoints2ViewModel { get; } = new MountPoints2ViewModel();
         public SetupapiViewModel SetupapiViewModel { get; } = new SetupapiViewModel();
         public VolumeInfoCacheViewModel VolumeInfoCacheViewModel { get; } = new VolumeInfoCacheViewModel();
@@ -78,6 +79,7 @@ namespace USBFT.ViewModel
         {
             Parallel.Invoke(
                 () => USBSTORViewModel.usbRegistry(@"SYSTEM\CurrentControlSet\Enum\USBSTOR", @"SYSTEM\MountedDevices"),
+                () => MountedDevicesViewModel.registryMountedDevices(@"SYSTEM\MountedDevices"),
                 () => MountPoints2ViewModel.mountPoint2(@"\Software\Microsoft\Windows\CurrentVersion\Explorer\MountPoints2", @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList"),
                 () => SetupapiViewModel.setUpAPI(@"SYSTEM\MountedDevices", @"C:\Windows\inf\setupapi.dev.log", @"C:\Windows\setupapi.log"),
                 () => VolumeInfoCacheViewModel.VolumeInfo(@"SOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
@@ -96,6 +98,7 @@ namespace USBFT.ViewModel
             loadHive("HKLM\\TEMPSOFTWARE \"" + Select + "\\SOFTWARE\"");
             Parallel.Invoke(
                 () => USBSTORViewModel.usbRegistry(@"TEMPSYSTEM\ControlSet001\Enum\USBSTOR", @"TEMPSYSTEM\MountedDevices"),
+                () => MountedDevicesViewModel.registryMountedDevices(@"TEMPSYSTEM\MountedDevices"),
                 () => MountPoints2ViewModel.mountPoint2Offline(Select),
                 () => SetupapiViewModel.setUpAPI(@"TEMPSYSTEM\MountedDevices", Select + @"\setupapi.dev.log", Select + @"\setupapi.log"),
                 () => VolumeInfoCacheViewModel.VolumeInfo(@"TEMPSOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
@@ -114,6 +117,7 @@ namespace USBFT.ViewModel
             loadHive("HKLM\\TEMPSOFTWARE \"" + drive + "Windows\\System32\\config\\SOFTWARE\"");
             Parallel.Invoke(
                 () => USBSTORViewModel.usbRegistry(@"TEMPSYSTEM\ControlSet001\Enum\USBSTOR", @"TEMPSYSTEM\MountedDevices"),
+                () => MountedDevicesViewModel.registryMountedDevices(@"TEMPSYSTEM\MountedDevices"),
                 () => MountPoints2ViewModel.mountPoint2MountedDrive(drive),
                 () => SetupapiViewModel.setUpAPI(@"TEMPSYSTEM\MountedDevices", drive + @"Windows\inf\setupapi.dev.log", drive + @"Windows\setupapi.log"),
                 () => VolumeInfoCacheViewModel.VolumeInfo(@"TEMPSOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
@@ -133,6 +137,7 @@ namespace USBFT.ViewModel
             loadHive("HKLM\\TEMPOLDSOFTWARE \"" + drive + "Windows.old\\Windows\\System32\\config\\SOFTWARE\"");
             Parallel.Invoke(
                 () => USBSTORViewModel.usbRegistry(@"TEMPOLDSYSTEM\ControlSet001\Enum\USBSTOR", @"TEMPOLDSYSTEM\MountedDevices"),
+                () => MountedDevicesViewModel.registryMountedDevices(@"TEMPOLDSYSTEM\MountedDevices"),
                 () => MountPoints2ViewModel.mountPoint2MountedDriveOld(drive),
                 () => SetupapiViewModel.setUpAPI(@"TEMPOLDSYSTEM\MountedDevices", drive + @"Windows.old\Windows\inf\setupapi.dev.log", drive + @"Windows.old\Windows\setupapi.log"),
                 () => VolumeInfoCacheViewModel.VolumeInfo(@"TEMPOLDSOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
