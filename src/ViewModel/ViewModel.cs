@@ -48,11 +48,15 @@ namespace USBFT.ViewModel
         public WPDBUSENUMViewModel WPDBUSENUMViewModel { get; } = new WPDBUSENUMViewModel();
         public Win10ELViewModel Win10ELViewModel { get; } = new Win10ELViewModel();
         public Win7ELViewModel Win7ELViewModel { get; } = new Win7ELViewModel();
+        public LinuxViewModel LinuxViewModel { get; } = new LinuxViewModel();
+        public MacViewModel MacViewModel { get; } = new MacViewModel();
 
         public RelayCommand LiveCommand { get; }
         public RelayCommand OfflineCommand { get; }
         public RelayCommand MountedDriveCommand { get; }
         public RelayCommand WindowsOldCommand { get; }
+        public RelayCommand LinuxCommand { get; }
+        public RelayCommand MacCommand { get; }
 
         public ViewModel()
         {
@@ -60,6 +64,8 @@ namespace USBFT.ViewModel
             OfflineCommand = new RelayCommand(parameter => { string folder = Select.TrimEnd('\\'); Task.Run(() => offline(folder)); });
             MountedDriveCommand = new RelayCommand(parameter => { string drive = Select.TrimEnd('\\') + "\\"; Task.Run(() => mountedDrive(drive)); });
             WindowsOldCommand = new RelayCommand(parameter => { string drive = Select.TrimEnd('\\') + "\\"; Task.Run(() => windowsOld(drive)); });
+            LinuxCommand = new RelayCommand(parameter => { string folder = Select.TrimEnd('\\'); Task.Run(() => LinuxViewModel.linuxLogs(folder)); });
+            MacCommand = new RelayCommand(parameter => { string folder = Select.TrimEnd('\\'); Task.Run(() => MacViewModel.macLogs(folder)); });
         }
 
         /// <summary>
