@@ -83,16 +83,15 @@ namespace USBFT.ViewModel
 
         private void live()
         {
-            Parallel.Invoke(
-                () => USBSTORViewModel.usbRegistry(@"SYSTEM\CurrentControlSet\Enum\USBSTOR", @"SYSTEM\MountedDevices"),
-                () => MountedDevicesViewModel.registryMountedDevices(@"SYSTEM\MountedDevices"),
-                () => MountPoints2ViewModel.mountPoint2(@"\Software\Microsoft\Windows\CurrentVersion\Explorer\MountPoints2", @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList"),
-                () => SetupapiViewModel.setUpAPI(@"SYSTEM\MountedDevices", @"C:\Windows\inf\setupapi.dev.log", @"C:\Windows\setupapi.log"),
-                () => VolumeInfoCacheViewModel.VolumeInfo(@"SOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
-                () => WPDViewModel.registryWPD(@"SOFTWARE\Microsoft\Windows Portable Devices\Devices"),
-                () => WPDBUSENUMViewModel.registryWPDBUSENUM(@"SYSTEM\CurrentControlSet\Enum\SWD\WPDBUSENUM"),
-                () => Win10ELViewModel.Win10EventID(),
-                () => Win7ELViewModel.connectionHistory());
+            USBSTORViewModel.usbRegistry(@"SYSTEM\CurrentControlSet\Enum\USBSTOR", @"SYSTEM\MountedDevices");
+            MountedDevicesViewModel.registryMountedDevices(@"SYSTEM\MountedDevices");
+            MountPoints2ViewModel.mountPoint2(@"\Software\Microsoft\Windows\CurrentVersion\Explorer\MountPoints2", @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList");
+            SetupapiViewModel.setUpAPI(@"SYSTEM\MountedDevices", @"C:\Windows\inf\setupapi.dev.log", @"C:\Windows\setupapi.log");
+            VolumeInfoCacheViewModel.VolumeInfo(@"SOFTWARE\Microsoft\Windows Search\VolumeInfoCache");
+            WPDViewModel.registryWPD(@"SOFTWARE\Microsoft\Windows Portable Devices\Devices");
+            WPDBUSENUMViewModel.registryWPDBUSENUM(@"SYSTEM\CurrentControlSet\Enum\SWD\WPDBUSENUM");
+            Win10ELViewModel.Win10EventID();
+            Win7ELViewModel.connectionHistory();
         }
 
         /// <summary>
@@ -102,16 +101,11 @@ namespace USBFT.ViewModel
         {
             loadHive("HKLM\\TEMPSYSTEM \"" + Select + "\\SYSTEM\"");
             loadHive("HKLM\\TEMPSOFTWARE \"" + Select + "\\SOFTWARE\"");
-            Parallel.Invoke(
-                () => USBSTORViewModel.usbRegistry(@"TEMPSYSTEM\ControlSet001\Enum\USBSTOR", @"TEMPSYSTEM\MountedDevices"),
-                () => MountedDevicesViewModel.registryMountedDevices(@"TEMPSYSTEM\MountedDevices"),
-                () => MountPoints2ViewModel.mountPoint2Offline(Select),
-                () => SetupapiViewModel.setUpAPI(@"TEMPSYSTEM\MountedDevices", Select + @"\setupapi.dev.log", Select + @"\setupapi.log"),
-                () => VolumeInfoCacheViewModel.VolumeInfo(@"TEMPSOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
-                () => WPDViewModel.registryWPD(@"TEMPSOFTWARE\Microsoft\Windows Portable Devices\Devices"),
-                () => WPDBUSENUMViewModel.registryWPDBUSENUM(@"TEMPSYSTEM\ControlSet001\Enum\SWD\WPDBUSENUM"),
-                () => Win10ELViewModel.Win10EventIDOffline(Select),
-                () => Win7ELViewModel.connectionHistoryOffline(Select));
+            registryScans("TEMP");
+            MountPoints2ViewModel.mountPoint2Offline(Select);
+            SetupapiViewModel.setUpAPI(@"TEMPSYSTEM\MountedDevices", Select + @"\setupapi.dev.log", Select + @"\setupapi.log");
+            Win10ELViewModel.Win10EventIDOffline(Select);
+            Win7ELViewModel.connectionHistoryOffline(Select);
         }
 
         /// <summary>
@@ -121,16 +115,11 @@ namespace USBFT.ViewModel
         {
             loadHive("HKLM\\TEMPSYSTEM \"" + drive + "Windows\\System32\\config\\SYSTEM\"");
             loadHive("HKLM\\TEMPSOFTWARE \"" + drive + "Windows\\System32\\config\\SOFTWARE\"");
-            Parallel.Invoke(
-                () => USBSTORViewModel.usbRegistry(@"TEMPSYSTEM\ControlSet001\Enum\USBSTOR", @"TEMPSYSTEM\MountedDevices"),
-                () => MountedDevicesViewModel.registryMountedDevices(@"TEMPSYSTEM\MountedDevices"),
-                () => MountPoints2ViewModel.mountPoint2MountedDrive(drive),
-                () => SetupapiViewModel.setUpAPI(@"TEMPSYSTEM\MountedDevices", drive + @"Windows\inf\setupapi.dev.log", drive + @"Windows\setupapi.log"),
-                () => VolumeInfoCacheViewModel.VolumeInfo(@"TEMPSOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
-                () => WPDViewModel.registryWPD(@"TEMPSOFTWARE\Microsoft\Windows Portable Devices\Devices"),
-                () => WPDBUSENUMViewModel.registryWPDBUSENUM(@"TEMPSYSTEM\ControlSet001\Enum\SWD\WPDBUSENUM"),
-                () => Win10ELViewModel.Win10EventIDMountedDrive(drive),
-                () => Win7ELViewModel.connectionHistoryMountedDrive(drive));
+            registryScans("TEMP");
+            MountPoints2ViewModel.mountPoint2MountedDrive(drive);
+            SetupapiViewModel.setUpAPI(@"TEMPSYSTEM\MountedDevices", drive + @"Windows\inf\setupapi.dev.log", drive + @"Windows\setupapi.log");
+            Win10ELViewModel.Win10EventIDMountedDrive(drive);
+            Win7ELViewModel.connectionHistoryMountedDrive(drive);
         }
 
         /// <summary>
@@ -141,16 +130,24 @@ namespace USBFT.ViewModel
         {
             loadHive("HKLM\\TEMPOLDSYSTEM \"" + drive + "Windows.old\\Windows\\System32\\config\\SYSTEM\"");
             loadHive("HKLM\\TEMPOLDSOFTWARE \"" + drive + "Windows.old\\Windows\\System32\\config\\SOFTWARE\"");
-            Parallel.Invoke(
-                () => USBSTORViewModel.usbRegistry(@"TEMPOLDSYSTEM\ControlSet001\Enum\USBSTOR", @"TEMPOLDSYSTEM\MountedDevices"),
-                () => MountedDevicesViewModel.registryMountedDevices(@"TEMPOLDSYSTEM\MountedDevices"),
-                () => MountPoints2ViewModel.mountPoint2MountedDriveOld(drive),
-                () => SetupapiViewModel.setUpAPI(@"TEMPOLDSYSTEM\MountedDevices", drive + @"Windows.old\Windows\inf\setupapi.dev.log", drive + @"Windows.old\Windows\setupapi.log"),
-                () => VolumeInfoCacheViewModel.VolumeInfo(@"TEMPOLDSOFTWARE\Microsoft\Windows Search\VolumeInfoCache"),
-                () => WPDViewModel.registryWPD(@"TEMPOLDSOFTWARE\Microsoft\Windows Portable Devices\Devices"),
-                () => WPDBUSENUMViewModel.registryWPDBUSENUM(@"TEMPOLDSYSTEM\ControlSet001\Enum\SWD\WPDBUSENUM"),
-                () => Win10ELViewModel.Win10EventIDWindowsOld(drive),
-                () => Win7ELViewModel.connectionHistoryWindowsOld(drive));
+            registryScans("TEMPOLD");
+            MountPoints2ViewModel.mountPoint2MountedDriveOld(drive);
+            SetupapiViewModel.setUpAPI(@"TEMPOLDSYSTEM\MountedDevices", drive + @"Windows.old\Windows\inf\setupapi.dev.log", drive + @"Windows.old\Windows\setupapi.log");
+            Win10ELViewModel.Win10EventIDWindowsOld(drive);
+            Win7ELViewModel.connectionHistoryWindowsOld(drive);
+        }
+
+        /// <summary>
+        /// The registry scans of a loaded installation, on the live keys with SOFTWARE read as
+        /// prefix + "SOFTWARE" and SYSTEM\CurrentControlSet as prefix + "SYSTEM\ControlSet001".
+        /// </summary>
+        private void registryScans(string prefix)
+        {
+            USBSTORViewModel.usbRegistry(prefix + @"SYSTEM\ControlSet001\Enum\USBSTOR", prefix + @"SYSTEM\MountedDevices");
+            MountedDevicesViewModel.registryMountedDevices(prefix + @"SYSTEM\MountedDevices");
+            VolumeInfoCacheViewModel.VolumeInfo(prefix + @"SOFTWARE\Microsoft\Windows Search\VolumeInfoCache");
+            WPDViewModel.registryWPD(prefix + @"SOFTWARE\Microsoft\Windows Portable Devices\Devices");
+            WPDBUSENUMViewModel.registryWPDBUSENUM(prefix + @"SYSTEM\ControlSet001\Enum\SWD\WPDBUSENUM");
         }
     }
 }
