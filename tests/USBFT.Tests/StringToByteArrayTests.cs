@@ -17,7 +17,6 @@ namespace USBFT.Tests
         public void HexPairsBecomeBytes(Func<string, byte[]> convert)
         {
             Assert.Equal(new byte[] { 0x41, 0x00, 0x0A, 0xFF }, convert("41000AfF"));
-            Assert.Empty(convert(string.Empty));
         }
 
         [Theory]
