@@ -90,11 +90,11 @@ namespace USBFT.ViewModel
                                 // labelled as coming from a Windows.old install.
                                 if (!registrypath.Contains("OLD"))
                                 {
-                                    source = "HKEY_LOCAL_MACHINE\\\\SOFTWARE\\\\Microsoft\\\\Windows Search\\" + "VolumeInfoCache";
+                                    source = "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows Search\\" + "VolumeInfoCache";
                                 }
                                 else
                                 {
-                                    source = "Windows.old - HKEY_LOCAL_MACHINE\\\\SOFTWARE\\\\Microsoft\\\\Windows Search\\" + "VolumeInfoCache";
+                                    source = "Windows.old - HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows Search\\" + "VolumeInfoCache";
                                 }
 
                                 if (ViewModel.Instance.LocalChecked)
