@@ -74,7 +74,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public static void loadHive(string hive)
         {
-            ProcessStartInfo info = new ProcessStartInfo("reg.exe", "load " + hive) { CreateNoWindow = true, UseShellExecute = false, WindowStyle = ProcessWindowStyle.Hidden };
+            ProcessStartInfo info = new ProcessStartInfo("reg.exe", "load " + hive) { CreateNoWindow = true, UseShellExecute = false };
             using (Process process = Process.Start(info))
             {
                 process.WaitForExit();
