@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _hostname = value;
-                OnPropertyChanged(HostNameLinux);
+                OnPropertyChanged("HostNameLinux");
             }
         }
 
@@ -28,7 +28,7 @@ namespace USBFT.Model
             set
             {
                 _manufacturer = value;
-                OnPropertyChanged(ManufacturerLinux);
+                OnPropertyChanged("ManufacturerLinux");
             }
         }
 
@@ -40,7 +40,7 @@ namespace USBFT.Model
             set
             {
                 _product = value;
-                OnPropertyChanged(ProductLinux);
+                OnPropertyChanged("ProductLinux");
             }
         }
 
@@ -55,7 +55,7 @@ namespace USBFT.Model
             set
             {
                 _date = value;
-                OnPropertyChanged(DateLinux);
+                OnPropertyChanged("DateLinux");
             }
         }
 
@@ -66,7 +66,7 @@ namespace USBFT.Model
             set
             {
                 _serial = value;
-                OnPropertyChanged(SerialLinux);
+                OnPropertyChanged("SerialLinux");
             }
         }
 
@@ -82,7 +82,7 @@ namespace USBFT.Model
             set
             {
                 _vendorid = value;
-                OnPropertyChanged(VendorIDLinux);
+                OnPropertyChanged("VendorIDLinux");
             }
         }
 
@@ -93,7 +93,7 @@ namespace USBFT.Model
             set
             {
                 _productid = value;
-                OnPropertyChanged(ProductIDLinux);
+                OnPropertyChanged("ProductIDLinux");
             }
         }
         /// <summary>
@@ -106,7 +106,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(SourceLinux);
+                OnPropertyChanged("SourceLinux");
             }
         }
     }

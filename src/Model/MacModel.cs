@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _hostname = value;
-                OnPropertyChanged(HostNameMac);
+                OnPropertyChanged("HostNameMac");
             }
         }
 
@@ -30,7 +30,7 @@ namespace USBFT.Model
             set
             {
                 _date = value;
-                OnPropertyChanged(DateMac);
+                OnPropertyChanged("DateMac");
             }
         }
 
@@ -41,7 +41,7 @@ namespace USBFT.Model
             set
             {
                 _serial = value;
-                OnPropertyChanged(SerialMac);
+                OnPropertyChanged("SerialMac");
             }
         }
 
@@ -53,7 +53,7 @@ namespace USBFT.Model
             set
             {
                 _vendorid = value;
-                OnPropertyChanged(VendorIDMac);
+                OnPropertyChanged("VendorIDMac");
             }
         }
 
@@ -64,7 +64,7 @@ namespace USBFT.Model
             set
             {
                 _productid = value;
-                OnPropertyChanged(ProductIDMac);
+                OnPropertyChanged("ProductIDMac");
             }
         }
 
@@ -79,7 +79,7 @@ namespace USBFT.Model
             set
             {
                 _devicereleasenumber = value;
-                OnPropertyChanged(DeviceReleaseMac);
+                OnPropertyChanged("DeviceReleaseMac");
             }
         }
     }

@@ -17,7 +17,7 @@ namespace USBFT.Model
             set
             {
                 _sid = value;
-                OnPropertyChanged(SIDMP2);
+                OnPropertyChanged("SIDMP2");
             }
         }
 
@@ -28,7 +28,7 @@ namespace USBFT.Model
             set
             {
                 _userprofile = value;
-                OnPropertyChanged(UserProfileMP2);
+                OnPropertyChanged("UserProfileMP2");
             }
         }
 
@@ -43,7 +43,7 @@ namespace USBFT.Model
             set
             {
                 _volumeguid = value;
-                OnPropertyChanged(VolumeGuidMP2);
+                OnPropertyChanged("VolumeGuidMP2");
             }
         }
 
@@ -57,7 +57,7 @@ namespace USBFT.Model
             set
             {
                 _lastmodified = value;
-                OnPropertyChanged(LastModifiedMP2);
+                OnPropertyChanged("LastModifiedMP2");
             }
         }
 
@@ -68,7 +68,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(SourceMP2);
+                OnPropertyChanged("SourceMP2");
             }
         }
     }

@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _description = value;
-                OnPropertyChanged(DescriptionMD);
+                OnPropertyChanged("DescriptionMD");
             }
         }
 
@@ -27,7 +27,7 @@ namespace USBFT.Model
             set
             {
                 _serial = value;
-                OnPropertyChanged(SerialMD);
+                OnPropertyChanged("SerialMD");
             }
         }
 
@@ -43,7 +43,7 @@ namespace USBFT.Model
             set
             {
                 _volume = value;
-                OnPropertyChanged(VolumeGuidMD);
+                OnPropertyChanged("VolumeGuidMD");
             }
         }
 
@@ -54,7 +54,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(SourceMD);
+                OnPropertyChanged("SourceMD");
             }
         }
     }

@@ -108,7 +108,9 @@ namespace USBFT.Model
             }
             finally
             {
-                // Closing happens even when a call throws. Only the hive handle is handled here.
+                // Closing happens even when a call throws, for the opened key and the hive handle.
+                if (hkresult != null && !hkresult.IsClosed)
+                    hkresult.Close();
                 if (hkr != null && !hkr.IsClosed)
                     hkr.Close();
             }

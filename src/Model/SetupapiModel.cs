@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _description = value;
-                OnPropertyChanged(DescriptionSetup);
+                OnPropertyChanged("DescriptionSetup");
             }
         }
 
@@ -27,7 +27,7 @@ namespace USBFT.Model
             set
             {
                 _connection = value;
-                OnPropertyChanged(ConnectionSetup);
+                OnPropertyChanged("ConnectionSetup");
             }
         }
 
@@ -42,7 +42,7 @@ namespace USBFT.Model
             set
             {
                 _removal = value;
-                OnPropertyChanged(RemovalSetup);
+                OnPropertyChanged("RemovalSetup");
             }
         }
 
@@ -53,7 +53,7 @@ namespace USBFT.Model
             set
             {
                 _serial = value;
-                OnPropertyChanged(SerialSetup);
+                OnPropertyChanged("SerialSetup");
             }
         }
 
@@ -64,7 +64,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(SourceSetup);
+                OnPropertyChanged("SourceSetup");
             }
         }
     }

@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _descriptionusbstor = value;
-                OnPropertyChanged(DescriptionUSBSTOR);
+                OnPropertyChanged("DescriptionUSBSTOR");
             }
         }
 
@@ -27,7 +27,7 @@ namespace USBFT.Model
             set
             {
                 _sourceusbstor = value;
-                OnPropertyChanged(SourceUSBSTOR);
+                OnPropertyChanged("SourceUSBSTOR");
             }
         }
 
@@ -42,7 +42,7 @@ namespace USBFT.Model
             set
             {
                 _localtimeusbstor = value;
-                OnPropertyChanged(LocalTimeUSBSTOR);
+                OnPropertyChanged("LocalTimeUSBSTOR");
             }
         }
 
@@ -53,7 +53,7 @@ namespace USBFT.Model
             set
             {
                 _serialusbstor = value;
-                OnPropertyChanged(SerialUSBSTOR);
+                OnPropertyChanged("SerialUSBSTOR");
             }
         }
 
@@ -68,7 +68,7 @@ namespace USBFT.Model
             set
             {
                 _driveletterusbstor = value;
-                OnPropertyChanged(DriveLetterUSBSTOR);
+                OnPropertyChanged("DriveLetterUSBSTOR");
             }
         }
     }

@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _volumelabelvic = value;
-                OnPropertyChanged(VolumeLabelVIC);
+                OnPropertyChanged("VolumeLabelVIC");
             }
         }
 
@@ -28,7 +28,7 @@ namespace USBFT.Model
             set
             {
                 _drivelettervic = value;
-                OnPropertyChanged(DriveLetterVIC);
+                OnPropertyChanged("DriveLetterVIC");
             }
         }
 
@@ -40,7 +40,7 @@ namespace USBFT.Model
             set
             {
                 _localtimevic = value;
-                OnPropertyChanged(LocalTimeVIC);
+                OnPropertyChanged("LocalTimeVIC");
             }
         }
 
@@ -55,7 +55,7 @@ namespace USBFT.Model
             set
             {
                 _drivetypevic = value;
-                OnPropertyChanged(DriveTypeVIC);
+                OnPropertyChanged("DriveTypeVIC");
             }
         }
         private string _sourcevic = string.Empty;
@@ -65,7 +65,7 @@ namespace USBFT.Model
             set
             {
                 _sourcevic = value;
-                OnPropertyChanged(SourceVIC);
+                OnPropertyChanged("SourceVIC");
             }
         }
     }

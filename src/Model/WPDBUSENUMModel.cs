@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _descriptionenum = value;
-                OnPropertyChanged(DescriptionEnum);
+                OnPropertyChanged("DescriptionEnum");
             }
         }
 
@@ -28,7 +28,7 @@ namespace USBFT.Model
             set
             {
                 _mfgenum = value;
-                OnPropertyChanged(MFGEnum);
+                OnPropertyChanged("MFGEnum");
             }
         }
 
@@ -40,7 +40,7 @@ namespace USBFT.Model
             set
             {
                 _friendlynameenum = value;
-                OnPropertyChanged(FriendlyNameEnum);
+                OnPropertyChanged("FriendlyNameEnum");
             }
         }
 
@@ -56,7 +56,7 @@ namespace USBFT.Model
             set
             {
                 _lastmodifieddateenum = value;
-                OnPropertyChanged(LastModifiedDateEnum);
+                OnPropertyChanged("LastModifiedDateEnum");
             }
         }
 
@@ -68,7 +68,7 @@ namespace USBFT.Model
             set
             {
                 _sourceenum = value;
-                OnPropertyChanged(SourceEnum);
+                OnPropertyChanged("SourceEnum");
             }
         }
     }

@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _description = value;
-                OnPropertyChanged(DescriptionWPD);
+                OnPropertyChanged("DescriptionWPD");
             }
         }
 
@@ -32,7 +32,7 @@ namespace USBFT.Model
             set
             {
                 _connectiondate = value;
-                OnPropertyChanged(ConnectionDateWPD);
+                OnPropertyChanged("ConnectionDateWPD");
             }
         }
 
@@ -44,7 +44,7 @@ namespace USBFT.Model
             set
             {
                 _serial = value;
-                OnPropertyChanged(SerialWPD);
+                OnPropertyChanged("SerialWPD");
             }
         }
 
@@ -56,7 +56,7 @@ namespace USBFT.Model
             set
             {
                 _friendlyname = value;
-                OnPropertyChanged(NameWPD);
+                OnPropertyChanged("NameWPD");
             }
         }
 
@@ -67,7 +67,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(SourceWPD);
+                OnPropertyChanged("SourceWPD");
             }
         }
     }

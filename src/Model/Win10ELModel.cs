@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _description = value;
-                OnPropertyChanged(Description);
+                OnPropertyChanged("Description");
             }
         }
 
@@ -28,7 +28,7 @@ namespace USBFT.Model
             set
             {
                 _serialnumber = value;
-                OnPropertyChanged(SerialNumber);
+                OnPropertyChanged("SerialNumber");
             }
         }
 
@@ -40,7 +40,7 @@ namespace USBFT.Model
             set
             {
                 _localtime = value;
-                OnPropertyChanged(LocalTime);
+                OnPropertyChanged("LocalTime");
             }
         }
 
@@ -51,7 +51,7 @@ namespace USBFT.Model
             set
             {
                 _computername = value;
-                OnPropertyChanged(ComputerName);
+                OnPropertyChanged("ComputerName");
             }
         }
 
@@ -66,7 +66,7 @@ namespace USBFT.Model
             set
             {
                 _eventid = value;
-                OnPropertyChanged(EventID);
+                OnPropertyChanged("EventID");
             }
         }
 
@@ -78,7 +78,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(Source);
+                OnPropertyChanged("Source");
             }
         }
     }

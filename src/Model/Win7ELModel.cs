@@ -16,7 +16,7 @@ namespace USBFT.Model
             set
             {
                 _description = value;
-                OnPropertyChanged(DescriptionWin7);
+                OnPropertyChanged("DescriptionWin7");
             }
         }
 
@@ -28,7 +28,7 @@ namespace USBFT.Model
             set
             {
                 _date = value;
-                OnPropertyChanged(DateWin7);
+                OnPropertyChanged("DateWin7");
             }
         }
 
@@ -44,7 +44,7 @@ namespace USBFT.Model
             set
             {
                 _connectionstatus = value;
-                OnPropertyChanged(ConnectionStatusWin7);
+                OnPropertyChanged("ConnectionStatusWin7");
             }
         }
 
@@ -56,7 +56,7 @@ namespace USBFT.Model
             set
             {
                 _livetime = value;
-                OnPropertyChanged(LiveTimeWin7);
+                OnPropertyChanged("LiveTimeWin7");
             }
         }
 
@@ -67,7 +67,7 @@ namespace USBFT.Model
             set
             {
                 _serial = value;
-                OnPropertyChanged(SerialWin7);
+                OnPropertyChanged("SerialWin7");
             }
         }
 
@@ -78,7 +78,7 @@ namespace USBFT.Model
             set
             {
                 _computername = value;
-                OnPropertyChanged(ComputerNameWin7);
+                OnPropertyChanged("ComputerNameWin7");
             }
         }
 
@@ -93,7 +93,7 @@ namespace USBFT.Model
             set
             {
                 _eventid = value;
-                OnPropertyChanged(EventIDWin7);
+                OnPropertyChanged("EventIDWin7");
             }
         }
 
@@ -105,7 +105,7 @@ namespace USBFT.Model
             set
             {
                 _source = value;
-                OnPropertyChanged(SourceWin7);
+                OnPropertyChanged("SourceWin7");
             }
         }
     }
