@@ -26,7 +26,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public void linuxLogs(string Select)
         {
-            Linux = new ObservableCollection<LinuxModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Linux = new ObservableCollection<LinuxModel>()));
             foreach (LinuxModel row in readLinuxLogs(Select))
             {
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Linux.Add(row)));

@@ -26,7 +26,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public void macLogs(string Select)
         {
-            Mac = new ObservableCollection<MacModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Mac = new ObservableCollection<MacModel>()));
             foreach (MacModel row in readMacLog(Select))
             {
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Mac.Add(row)));

@@ -41,7 +41,7 @@ namespace USBFT.ViewModel
         {
             // A new collection is set on every call, so rows from an earlier scan are dropped and
             // the view rebinds.
-            MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>()));
             using (RegistryKey parent = Registry.Users)
             {
                 if (parent != null)
@@ -56,8 +56,8 @@ namespace USBFT.ViewModel
                             // goes on.
                             try
                             {
-                                RegistryKey getregistry = Registry.Users.OpenSubKey(getusersids + mp);
-                                RegistryKey profiles = Registry.LocalMachine.OpenSubKey(friendly);
+                                using (RegistryKey getregistry = Registry.Users.OpenSubKey(getusersids + mp))
+                                using (RegistryKey profiles = Registry.LocalMachine.OpenSubKey(friendly))
                                 foreach (string user in getregistry.GetSubKeyNames())
                                 {
                                     // Only subkey names containing a brace, the volume GUID
@@ -80,7 +80,7 @@ namespace USBFT.ViewModel
                                             {
                                                 if (SID == getusersids)
                                                 {
-                                                    RegistryKey P_item = profiles.OpenSubKey(SID);
+                                                    using (RegistryKey P_item = profiles.OpenSubKey(SID))
                                                     if (P_item != null)
                                                     {
                                                         // Adding items
@@ -126,7 +126,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public void mountPoint2Offline(string Select)
         {
-            MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>()));
 
             // If that hive is not loaded the key is null and the method ends with an empty list.
             using (RegistryKey profiles = Registry.LocalMachine.OpenSubKey("TEMPSOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList"))
@@ -138,7 +138,9 @@ namespace USBFT.ViewModel
                     {
                         {
                             string getusersids = getusernames[u];
-                            string exppath = Convert.ToString(profiles.OpenSubKey(getusersids).GetValue("ProfileImagePath"));
+                            string exppath;
+                            using (RegistryKey profile = profiles.OpenSubKey(getusersids))
+                                exppath = Convert.ToString(profile.GetValue("ProfileImagePath"));
                             // The profile name is the last segment of ProfileImagePath, as in the
                             // live scan.
                             string _name = exppath.Substring(exppath.LastIndexOf("\\") + 1);
@@ -195,7 +197,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public void mountPoint2MountedDrive(string driveletter)
         {
-            MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>()));
 
             using (RegistryKey profiles = Registry.LocalMachine.OpenSubKey("TEMPSOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList"))
             {
@@ -206,7 +208,9 @@ namespace USBFT.ViewModel
                     {
                         {
                             string getusersids = getusernames[u];
-                            string exppath = Convert.ToString(profiles.OpenSubKey(getusersids).GetValue("ProfileImagePath"));
+                            string exppath;
+                            using (RegistryKey profile = profiles.OpenSubKey(getusersids))
+                                exppath = Convert.ToString(profile.GetValue("ProfileImagePath"));
                             string _name = exppath.Substring(exppath.LastIndexOf("\\") + 1);
                             string userpath = driveletter + "Users\\" + _name + "\\NTUSER.DAT";
 
@@ -251,7 +255,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public void mountPoint2MountedDriveOld(string driveletter)
         {
-            MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => MountPoints2 = new System.Collections.ObjectModel.ObservableCollection<MountPoints2Model>()));
 
             using (RegistryKey profiles = Registry.LocalMachine.OpenSubKey("TEMPOLDSOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList"))
             {
@@ -262,7 +266,9 @@ namespace USBFT.ViewModel
                     {
                         {
                             string getusersids = getusernames[u];
-                            string exppath = Convert.ToString(profiles.OpenSubKey(getusersids).GetValue("ProfileImagePath"));
+                            string exppath;
+                            using (RegistryKey profile = profiles.OpenSubKey(getusersids))
+                                exppath = Convert.ToString(profile.GetValue("ProfileImagePath"));
                             string _name = exppath.Substring(exppath.LastIndexOf("\\") + 1);
                             string userpath = driveletter + "Windows.old\\Users\\" + _name + "\\NTUSER.DAT";
 

@@ -28,7 +28,7 @@ namespace USBFT.ViewModel
         /// </summary>
         public void registryMountedDevices(string hive)
         {
-            MountedDevices = new ObservableCollection<MountedDevicesModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => MountedDevices = new ObservableCollection<MountedDevicesModel>()));
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(hive))
             {
                 if (key != null)

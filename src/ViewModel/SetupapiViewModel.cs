@@ -43,7 +43,7 @@ namespace USBFT.ViewModel
             // Declared outside the loop, so the source label carries over from one volume to the
             // next.
             string source = string.Empty;
-            Setup = new System.Collections.ObjectModel.ObservableCollection<SetupapiModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Setup = new System.Collections.ObjectModel.ObservableCollection<SetupapiModel>()));
 
             using (RegistryKey registry = Registry.LocalMachine.OpenSubKey(api))
             {
@@ -94,7 +94,7 @@ namespace USBFT.ViewModel
                                         else { source = @"Windows.old\Windows\inf\setupapi.dev.log"; }
                                         string line;
                                         // Each volume reopens the log and reads it from the start.
-                                        StreamReader file = new StreamReader(log);
+                                        using (StreamReader file = new StreamReader(log))
                                         while ((line = file.ReadLine()) != null)
                                         {
                                             // Connection Log
@@ -165,7 +165,7 @@ namespace USBFT.ViewModel
                                     else { source = @"Windows.old\Windows\setupapi.log"; }
                                     string line;
                                     // Same parsing rules as for the newer log.
-                                    StreamReader file = new StreamReader(xplog);
+                                    using (StreamReader file = new StreamReader(xplog))
                                     while ((line = file.ReadLine()) != null)
                                     {
                                         // Connection Log

@@ -44,7 +44,7 @@ namespace USBFT.ViewModel
 
         {
             string source = String.Empty;
-            USBSTOR = new ObservableCollection<Model.USBSTORModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => USBSTOR = new ObservableCollection<Model.USBSTORModel>()));
             // Open the USBStor key of current control set.
             using (RegistryKey rootKey =
                 Registry.LocalMachine.OpenSubKey(reghive))
@@ -225,13 +225,14 @@ namespace USBFT.ViewModel
 
         /// <summary>
         /// Returns the drive name of the first MountedDevices value that decodes to serialstring,
-        /// or null if none matches.
+        /// or null if none matches or the key is missing.
         /// </summary>
         private string mountedDevices(string serialstring, string hive)
         {
             string driveletter = null;
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(hive))
             {
+                if (key != null)
                 foreach (string name in key.GetValueNames())
                 {
                     // Only binary values named like "\DosDevices\E:" are examined. Values under

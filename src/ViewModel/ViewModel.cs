@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 using USBFT.Model;
@@ -86,7 +87,7 @@ namespace USBFT.ViewModel
             USBSTORViewModel.usbRegistry(@"SYSTEM\CurrentControlSet\Enum\USBSTOR", @"SYSTEM\MountedDevices");
             MountedDevicesViewModel.registryMountedDevices(@"SYSTEM\MountedDevices");
             MountPoints2ViewModel.mountPoint2(@"\Software\Microsoft\Windows\CurrentVersion\Explorer\MountPoints2", @"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProfileList");
-            SetupapiViewModel.setUpAPI(@"SYSTEM\MountedDevices", @"C:\Windows\inf\setupapi.dev.log", @"C:\Windows\setupapi.log");
+            SetupapiViewModel.setUpAPI(@"SYSTEM\MountedDevices", Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\inf\setupapi.dev.log", Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\setupapi.log");
             VolumeInfoCacheViewModel.VolumeInfo(@"SOFTWARE\Microsoft\Windows Search\VolumeInfoCache");
             WPDViewModel.registryWPD(@"SOFTWARE\Microsoft\Windows Portable Devices\Devices");
             WPDBUSENUMViewModel.registryWPDBUSENUM(@"SYSTEM\CurrentControlSet\Enum\SWD\WPDBUSENUM");

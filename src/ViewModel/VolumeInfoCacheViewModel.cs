@@ -26,7 +26,7 @@ namespace USBFT.ViewModel
             var source = string.Empty;
             // A new collection is assigned on every call, which raises the change notification so
             // bound views switch to it. Rows from earlier calls are dropped.
-            VolumeInfoCache = new ObservableCollection<VolumeInfoCacheModel>();
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => VolumeInfoCache = new ObservableCollection<VolumeInfoCacheModel>()));
 
             // A missing key gives null, leaving the list empty rather than failing.
             using (var key = Registry.LocalMachine.OpenSubKey(registrypath))

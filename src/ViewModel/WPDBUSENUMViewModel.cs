@@ -27,7 +27,7 @@ namespace USBFT.ViewModel
         public void registryWPDBUSENUM(string wpd)
         {
             String sourceenum = string.Empty;
-            WPDBUSENUM = new ObservableCollection<Model.WPDBUSENUMModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => WPDBUSENUM = new ObservableCollection<Model.WPDBUSENUMModel>()));
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(wpd))
             {
                 if (key != null)

@@ -39,7 +39,7 @@ namespace USBFT.ViewModel
 			
 			// A fresh collection is bound first. Entries are added later through the dispatcher,
 			// so the bound collection changes only on the UI thread.
-			WPD = new ObservableCollection<WPDModel>();
+			Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => WPD = new ObservableCollection<WPDModel>()));
 
 			using (var allusbctrl = Registry.LocalMachine.OpenSubKey(wpd))
 			{

@@ -32,16 +32,15 @@ namespace USBFT.ViewModel
         /// </summary>
         public void Win10EventID()
         {
-            // The collection is replaced, not cleared. Actions queued by an earlier run read the
-            // Win10EL property only when they execute, so any that are still pending land in this
-            // new collection.
-            Win10EL = new ObservableCollection<Win10ELModel>();
+            // The collection is replaced, not cleared. The replacement is queued behind any adds an
+            // earlier run still has pending, so those land in the old collection, not in this one.
+            App.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win10EL = new ObservableCollection<Win10ELModel>()));
 
             // Kept as a string because it is concatenated into the XPath query below.
             string EventID = "507";
-            // The existence check uses a fixed path on C:, while the query below opens the channel
-            // by name. If the file is not at that path, this whole pass is skipped.
-            if (File.Exists("C:\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
+            // The existence check looks in this system's Windows folder, while the query below
+            // opens the channel by name. If the file is not there, this whole pass is skipped.
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
                 // The ID is spliced into an XPath filter, giving "*[System[(EventID=507)]]", so
                 // only records with that System/EventID are returned.
@@ -132,7 +131,7 @@ namespace USBFT.ViewModel
             // This pass reopens the same log with a new query, so each record is read once per
             // pass and only matching IDs are returned.
             string EventID1 = "504";
-            if (File.Exists("C:\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
                 using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID1 + ")]]")))
                 {
@@ -181,7 +180,7 @@ namespace USBFT.ViewModel
 
             // Third pass over the same ClassPnP log, with the same parsing as the two above.
             string EventID2 = "500";
-            if (File.Exists("C:\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
                 using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID2 + ")]]")))
                 {
@@ -231,9 +230,9 @@ namespace USBFT.ViewModel
             // The MTP pass parses no XML. The description is fixed and the serial number is left
             // blank, so a record is dropped only if its time or machine name fails.
             string EventID3 = "1000";
-            if (File.Exists("C:\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx"))
             {
-                EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-WPD-MTPClassDriver/Operational", PathType.LogName, "*[System[(EventID=" + EventID3 + ")]]"));
+                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-WPD-MTPClassDriver/Operational", PathType.LogName, "*[System[(EventID=" + EventID3 + ")]]")))
                 for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
                 {
                     try
@@ -276,9 +275,9 @@ namespace USBFT.ViewModel
         /// </summary>
         public void Win10EventIDOffline(string Select)
         {
-            // The collection is replaced here as in Win10EventID, so any pending adds from an
-            // earlier run also land in this one.
-            Win10EL = new ObservableCollection<Win10ELModel>();
+            // The collection is replaced here as in Win10EventID, behind any pending adds from an
+            // earlier run.
+            App.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win10EL = new ObservableCollection<Win10ELModel>()));
             string EventID = "507";
             // Checking for the file first means a missing export skips only this pass and does not
             // reach the reader.
@@ -487,7 +486,7 @@ namespace USBFT.ViewModel
         {
             // The collection is replaced before the first pass, so a drive with none of these logs
             // still leaves an empty grid.
-            Win10EL = new ObservableCollection<Win10ELModel>();
+            App.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win10EL = new ObservableCollection<Win10ELModel>()));
             string EventID = "507";
             if (File.Exists(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
@@ -689,7 +688,7 @@ namespace USBFT.ViewModel
         {
             // The collection is replaced as in the other methods, so rows from this run are not
             // mixed with an earlier source.
-            Win10EL = new ObservableCollection<Win10ELModel>();
+            App.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win10EL = new ObservableCollection<Win10ELModel>()));
             string EventID = "507";
             if (File.Exists(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {

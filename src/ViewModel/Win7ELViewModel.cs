@@ -36,15 +36,15 @@ namespace USBFT.ViewModel
         public void connectionHistory()
         {
             // A fresh collection per run, so rows from an earlier run never carry over.
-            Win7EL = new ObservableCollection<Model.Win7ELModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win7EL = new ObservableCollection<Model.Win7ELModel>()));
             
             // The file check only decides whether to read. The query itself goes through the
             // channel name, so the event log service supplies the records.
-            if (File.Exists(@"C:\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-DriverFrameworks-UserMode/Operational",
-                         PathType.LogName, "*[System[(EventID = 2003)]]"));
                 EventRecord eventInstance;
+                using (var elReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-DriverFrameworks-UserMode/Operational",
+                         PathType.LogName, "*[System[(EventID = 2003)]]")))
                 while ((eventInstance = elReader.ReadEvent()) != null)
                 {
                     // Every slice below throws when the description or XML lacks the expected
@@ -150,11 +150,11 @@ namespace USBFT.ViewModel
 
             // A second pass over the same log for disconnects. Its rows always follow all connect
             // rows.
-            if (File.Exists(@"C:\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
+            if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + @"\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elRead = new EventLogReader(new EventLogQuery("Microsoft-Windows-DriverFrameworks-UserMode/Operational",
-                         PathType.LogName, "*[System[(EventID= 2100)]]"));
                 EventRecord eventInstanceDC;
+                using (var elRead = new EventLogReader(new EventLogQuery("Microsoft-Windows-DriverFrameworks-UserMode/Operational",
+                         PathType.LogName, "*[System[(EventID= 2100)]]")))
                 while ((eventInstanceDC = elRead.ReadEvent()) != null)
                 {
                     try
@@ -238,15 +238,15 @@ namespace USBFT.ViewModel
         /// </summary>
         public void connectionHistoryOffline(string Select)
         {
-            Win7EL = new ObservableCollection<Model.Win7ELModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win7EL = new ObservableCollection<Model.Win7ELModel>()));
             if (File.Exists(Select + @"\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
                 // FilePath reads the file directly instead of the live channel, so the log may
                 // come from another computer. MachineName then names that computer, while the UTC
                 // conversion still uses this machine's zone.
-                var elReader = new EventLogReader(new EventLogQuery((Select + @"\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
-                         PathType.FilePath, "*[System[(EventID = 2003)]]"));
                 EventRecord eventInstance;
+                using (var elReader = new EventLogReader(new EventLogQuery((Select + @"\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
+                         PathType.FilePath, "*[System[(EventID = 2003)]]")))
                 while ((eventInstance = elReader.ReadEvent()) != null)
                 {
                     try
@@ -317,9 +317,9 @@ namespace USBFT.ViewModel
             // Disconnects from the same file, queued after all connect rows.
             if (File.Exists(Select + @"\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elRead = new EventLogReader(new EventLogQuery((Select + @"\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
-                         PathType.FilePath, "*[System[(EventID= 2100)]]"));
                 EventRecord eventInstanceDC;
+                using (var elRead = new EventLogReader(new EventLogQuery((Select + @"\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
+                         PathType.FilePath, "*[System[(EventID= 2100)]]")))
                 while ((eventInstanceDC = elRead.ReadEvent()) != null)
                 {
                     try
@@ -396,14 +396,14 @@ namespace USBFT.ViewModel
         /// </summary>
         public void connectionHistoryMountedDrive(string drive)
         {
-            Win7EL = new ObservableCollection<Model.Win7ELModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win7EL = new ObservableCollection<Model.Win7ELModel>()));
             // Both passes test for the file on their own, so if it is missing the list stays
             // empty.
             if (File.Exists(drive + @"Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elReader = new EventLogReader(new EventLogQuery((drive + @"Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
-                         PathType.FilePath, "*[System[(EventID = 2003)]]"));
                 EventRecord eventInstance;
+                using (var elReader = new EventLogReader(new EventLogQuery((drive + @"Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
+                         PathType.FilePath, "*[System[(EventID = 2003)]]")))
                 while ((eventInstance = elReader.ReadEvent()) != null)
                 {
                     try
@@ -473,9 +473,9 @@ namespace USBFT.ViewModel
 
             if (File.Exists(drive + @"Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elRead = new EventLogReader(new EventLogQuery((drive + @"Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
-                         PathType.FilePath, "*[System[(EventID= 2100)]]"));
                 EventRecord eventInstanceDC;
+                using (var elRead = new EventLogReader(new EventLogQuery((drive + @"Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
+                         PathType.FilePath, "*[System[(EventID= 2100)]]")))
                 while ((eventInstanceDC = elRead.ReadEvent()) != null)
                 {
                     try
@@ -554,12 +554,12 @@ namespace USBFT.ViewModel
         /// </summary>
         public void connectionHistoryWindowsOld(string drive)
         {
-            Win7EL = new ObservableCollection<Model.Win7ELModel>();
+            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => Win7EL = new ObservableCollection<Model.Win7ELModel>()));
             if (File.Exists(drive + @"Windows.old\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elReader = new EventLogReader(new EventLogQuery((drive + @"Windows.old\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
-                         PathType.FilePath, "*[System[(EventID = 2003)]]"));
                 EventRecord eventInstance;
+                using (var elReader = new EventLogReader(new EventLogQuery((drive + @"Windows.old\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
+                         PathType.FilePath, "*[System[(EventID = 2003)]]")))
                 while ((eventInstance = elReader.ReadEvent()) != null)
                 {
                     try
@@ -631,9 +631,9 @@ namespace USBFT.ViewModel
 
             if (File.Exists(drive + @"Windows.old\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"))
             {
-                var elRead = new EventLogReader(new EventLogQuery((drive + @"Windows.old\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
-                         PathType.FilePath, "*[System[(EventID= 2100)]]"));
                 EventRecord eventInstanceDC;
+                using (var elRead = new EventLogReader(new EventLogQuery((drive + @"Windows.old\Windows\System32\winevt\Logs\Microsoft-Windows-DriverFrameworks-UserMode%4Operational.evtx"),
+                         PathType.FilePath, "*[System[(EventID= 2100)]]")))
                 while ((eventInstanceDC = elRead.ReadEvent()) != null)
                 {
                     try
