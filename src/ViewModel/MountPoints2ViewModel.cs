@@ -58,16 +58,16 @@ namespace USBFT.ViewModel
                             {
                                 using (RegistryKey getregistry = Registry.Users.OpenSubKey(getusersids + mp))
                                 using (RegistryKey profiles = Registry.LocalMachine.OpenSubKey(friendly))
-                                foreach (string user in getregistry.GetSubKeyNames())
+                                foreach (string volume in getregistry.GetSubKeyNames())
                                 {
                                     // Only subkey names containing a brace, the volume GUID
                                     // entries, become rows; all other names are skipped.
-                                    if (user.ToString().Contains("{"))
+                                    if (volume.Contains("{"))
                                     {
                                         // The time shown is the key's last write time, not a
                                         // stored value. ToString on the key gives its full name
                                         // starting with HKEY_USERS.
-                                        DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(getregistry.ToString() + "\\" + user);
+                                        DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(getregistry.ToString() + "\\" + volume);
                                         // Both forms are computed here, so the LocalChecked
                                         // setting only decides which one is formatted.
                                         DateTime utc = dTime.ToUniversalTime();
@@ -98,10 +98,10 @@ namespace USBFT.ViewModel
                                                         // its own values. dateformat is read only when the
                                                         // row is added.
                                                         if (ViewModel.Instance.LocalChecked == true)
-                                                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
+                                                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
                                             ));
                                         else
-                                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
+                                            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
                                                 ));
                                                     }
                                                 }
@@ -160,25 +160,24 @@ namespace USBFT.ViewModel
                                 {
                                     if (registry != null)
                                     {
-                                        foreach (string user in registry.GetSubKeyNames())
+                                        foreach (string volume in registry.GetSubKeyNames())
                                         {
-                                            if (user.ToString().Contains("{"))
+                                            if (volume.Contains("{"))
                                             {
-                                                getusersids.ToString();
                                                 // Source names the hive file by profile name rather
                                                 // than by a live HKEY_USERS path.
                                                 string Source = _name + "\\NTUSER.DAT\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\MountPoints2" + System.Environment.NewLine + "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList";
-                                                DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(registry.ToString() + "\\" + user);
+                                                DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(registry.ToString() + "\\" + volume);
                                                 // Rows are queued on the dispatcher, and local or
                                                 // UTC time is chosen as in the live scan.
                                                 DateTime utc = dTime.ToUniversalTime();
 
                                                 // Adding items
                                                 if (ViewModel.Instance.LocalChecked == true)
-                                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
+                                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
                                     ));
                                 else
-                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
+                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
                                         ));
                                             }
                                         }
@@ -222,21 +221,20 @@ namespace USBFT.ViewModel
                                 {
                                     if (registry != null)
                                     {
-                                        foreach (string user in registry.GetSubKeyNames())
+                                        foreach (string volume in registry.GetSubKeyNames())
                                         {
-                                            if (user.ToString().Contains("{"))
+                                            if (volume.Contains("{"))
                                             {
-                                                getusersids.ToString();
                                                 string Source = _name + "\\NTUSER.DAT\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\MountPoints2" + System.Environment.NewLine + "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList";
-                                                DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(registry.ToString() + "\\" + user);
+                                                DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(registry.ToString() + "\\" + volume);
                                                 DateTime utc = dTime.ToUniversalTime();
 
                                                 // Adding items
                                                 if (ViewModel.Instance.LocalChecked == true)
-                                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
+                                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
                                     ));
                                 else
-                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
+                                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => { MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source }); }
                                         ));
                                             }
                                         }
@@ -282,16 +280,15 @@ namespace USBFT.ViewModel
                                 {
                                     if (registry != null)
                                     {
-                                        foreach (string user in registry.GetSubKeyNames())
+                                        foreach (string volume in registry.GetSubKeyNames())
                                         {
-                                            if (user.ToString().Contains("{"))
+                                            if (volume.Contains("{"))
                                             {
-                                                getusersids.ToString();
                                                 // Source is prefixed with Windows.old so these rows
                                                 // can be told apart from rows of the current
                                                 // installation.
                                                 string Source = "\\Windows.old - " + _name + "\\NTUSER.DAT\\Software\\Microsoft\\Windows\\CurrentVersion\\Explorer\\MountPoints2" + System.Environment.NewLine + "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\ProfileList";
-                                                DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(registry.ToString() + "\\" + user);
+                                                DateTime dTime = Model.Reg.GetRegKeyLastWriteTime(registry.ToString() + "\\" + volume);
                                                 DateTime utc = dTime.ToUniversalTime();
 
                                                 // Adding items
@@ -299,7 +296,7 @@ namespace USBFT.ViewModel
                                                 {
                                                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                                                     {
-                                                        MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source });
+                                                        MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = dTime.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source });
                                                     }
                                                     ));
                                                 }
@@ -308,7 +305,7 @@ namespace USBFT.ViewModel
                                                 {
                                                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                                                     {
-                                                        MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids.ToString(), UserProfileMP2 = _name, VolumeGuidMP2 = user, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source });
+                                                        MountPoints2.Add(new MountPoints2Model { SIDMP2 = getusersids, UserProfileMP2 = _name, VolumeGuidMP2 = volume, LastModifiedMP2 = utc.ToString(ViewModel.Instance.dateformat), SourceMP2 = Source });
                                                     }
                                                     ));
                                                 }
