@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using System;
 using System.Collections.ObjectModel;
-using System.Data;
 using System.Linq;
 using System.Management;
 using System.Text;
@@ -18,8 +17,6 @@ namespace USBFT.ViewModel
     /// </summary>
     public class USBSTORViewModel : ViewModelBase
     {
-        private DataTable dataTable = new DataTable();
-
         private ObservableCollection<Model.USBSTORModel> usbstor;
         /// <summary>
         /// Replacing the collection raises PropertyChanged, so bindings switch over to the new
@@ -229,7 +226,6 @@ namespace USBFT.ViewModel
         /// </summary>
         private string mountedDevices(string serialstring, string hive)
         {
-            string driveletter = null;
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(hive))
             {
                 if (key != null)
@@ -250,19 +246,20 @@ namespace USBFT.ViewModel
                             try
                             {
                                 // The drive's device text is the hex between the last two "23"
-                                // pairs. For "AA230041004200230BB", portion2 is "AA230041004200",
-                                // the +4 skips the "23" and the byte after it, leaving "41004200".
+                                // pairs, the '#' marks. For "AA230041004200230BB", beforelasthash
+                                // is "AA230041004200", the +4 skips the "23" and the byte after
+                                // it, leaving "41004200".
                                 // That is bytes 41 00 42 00, which little-endian UTF-16 reads as
                                 // "AB".
-                                string portion2 = reg.Substring(0, reg.LastIndexOf("23"));
+                                string beforelasthash = reg.Substring(0, reg.LastIndexOf("23"));
 
-                                byte[] initial2 = StringToByteArray(portion2.Substring(portion2.LastIndexOf("23") + 4));
-                                string portion1 = System.Text.Encoding.GetEncoding("utf-16").GetString(initial2);
+                                byte[] instancebytes = StringToByteArray(beforelasthash.Substring(beforelasthash.LastIndexOf("23") + 4));
+                                string instance = System.Text.Encoding.GetEncoding("utf-16").GetString(instancebytes);
 
                                 // The decoded text is compared case-sensitively with the whole
                                 // instance name, including its "&" suffix, not the trimmed serial
                                 // number.
-                                if (serialstring == portion1.ToString())
+                                if (serialstring == instance)
                                 {
                                     // Returns the part after the last backslash, so
                                     // "\DosDevices\E:" gives "E:".
@@ -281,7 +278,7 @@ namespace USBFT.ViewModel
                         }
                     }
                 }
-                return driveletter;
+                return null;
             }
         }
 
