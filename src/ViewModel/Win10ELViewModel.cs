@@ -44,13 +44,13 @@ namespace USBFT.ViewModel
             {
                 // The ID is spliced into an XPath filter, giving "*[System[(EventID=507)]]", so
                 // only records with that System/EventID are returned.
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID + ")]]")))
                 {
                     // ReadEvent returns null once the query is exhausted, which ends the loop; an
                     // empty log leaves no rows. The reader's constructor and ReadEvent sit outside
                     // the try, so an exception from either leaves the method and skips every later
                     // pass.
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         // Any exception while handling one record drops only that record, and
                         // reading continues with the next one.
@@ -133,9 +133,9 @@ namespace USBFT.ViewModel
             string EventID1 = "504";
             if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID1 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID1 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -182,9 +182,9 @@ namespace USBFT.ViewModel
             string EventID2 = "500";
             if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID2 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-Storage-ClassPnP/Operational", PathType.LogName, "*[System[(EventID=" + EventID2 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -232,8 +232,8 @@ namespace USBFT.ViewModel
             string EventID3 = "1000";
             if (File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.Windows) + "\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-WPD-MTPClassDriver/Operational", PathType.LogName, "*[System[(EventID=" + EventID3 + ")]]")))
-                for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery("Microsoft-Windows-WPD-MTPClassDriver/Operational", PathType.LogName, "*[System[(EventID=" + EventID3 + ")]]")))
+                for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                 {
                     try
                     {
@@ -285,9 +285,9 @@ namespace USBFT.ViewModel
             {
                 // PathType.FilePath opens the file directly instead of going through a registered
                 // channel, so logs copied from another computer can be read.
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -339,9 +339,9 @@ namespace USBFT.ViewModel
             string EventID1 = "504";
             if (File.Exists(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID1 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID1 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -388,9 +388,9 @@ namespace USBFT.ViewModel
             string EventID2 = "500";
             if (File.Exists(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID2 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID2 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -438,9 +438,9 @@ namespace USBFT.ViewModel
             string EventID3 = "1000";
             if (File.Exists(Select + "\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID3 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(Select + "\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID3 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -492,9 +492,9 @@ namespace USBFT.ViewModel
             {
                 // The file is opened by path, so the mounted installation's event log service is
                 // not involved.
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -543,9 +543,9 @@ namespace USBFT.ViewModel
             string EventID1 = "504";
             if (File.Exists(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID1 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID1 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -592,9 +592,9 @@ namespace USBFT.ViewModel
             string EventID2 = "500";
             if (File.Exists(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID2 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID2 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -642,9 +642,9 @@ namespace USBFT.ViewModel
             string EventID3 = "1000";
             if (File.Exists(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID3 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID3 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -692,9 +692,9 @@ namespace USBFT.ViewModel
             string EventID = "507";
             if (File.Exists(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -745,9 +745,9 @@ namespace USBFT.ViewModel
             string EventID1 = "504";
             if (File.Exists(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID1 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID1 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -794,9 +794,9 @@ namespace USBFT.ViewModel
             string EventID2 = "500";
             if (File.Exists(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID2 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-Storage-ClassPnP%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID2 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {
@@ -844,9 +844,9 @@ namespace USBFT.ViewModel
             string EventID3 = "1000";
             if (File.Exists(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx"))
             {
-                using (EventLogReader exentLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID3 + ")]]")))
+                using (EventLogReader eventLogReader = new EventLogReader(new EventLogQuery(drive + "Windows.old\\Windows\\System32\\winevt\\Logs\\Microsoft-Windows-WPD-MTPClassDriver%4Operational.evtx", PathType.FilePath, "*[System[(EventID=" + EventID3 + ")]]")))
                 {
-                    for (EventRecord eventInstance = exentLogReader.ReadEvent(); null != eventInstance; eventInstance = exentLogReader.ReadEvent())
+                    for (EventRecord eventInstance = eventLogReader.ReadEvent(); null != eventInstance; eventInstance = eventLogReader.ReadEvent())
                     {
                         try
                         {

@@ -87,7 +87,7 @@ namespace USBFT.ViewModel
                             string pSubstring = Regex.Replace(vid.Substring(0, vid.LastIndexOf('_') - 4), "&PROD", "");
                             // Every underscore becomes a space, so "AB_CD" shows as "AB CD". This
                             // includes underscores that were part of the name itself.
-                            string description = Regex.Replace(pSubstring, "_", " "); ;
+                            string description = Regex.Replace(pSubstring, "_", " ");
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             // The lifetime comes from the XML, not the description, and is read
@@ -266,7 +266,7 @@ namespace USBFT.ViewModel
                             string vSubstring = event2003.Substring(event2003.IndexOf('?') + 3);
                             string vid = vSubstring.Substring(vSubstring.IndexOf('_') + 1);
                             string pSubstring = Regex.Replace(vid.Substring(0, vid.LastIndexOf('_') - 4), "&PROD", "");
-                            string description = Regex.Replace(pSubstring, "_", " "); ;
+                            string description = Regex.Replace(pSubstring, "_", " ");
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
@@ -423,7 +423,7 @@ namespace USBFT.ViewModel
                             string vSubstring = event2003.Substring(event2003.IndexOf('?') + 3);
                             string vid = vSubstring.Substring(vSubstring.IndexOf('_') + 1);
                             string pSubstring = Regex.Replace(vid.Substring(0, vid.LastIndexOf('_') - 4), "&PROD", "");
-                            string description = Regex.Replace(pSubstring, "_", " "); ;
+                            string description = Regex.Replace(pSubstring, "_", " ");
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
@@ -581,7 +581,7 @@ namespace USBFT.ViewModel
                             string vSubstring = event2003.Substring(event2003.IndexOf('?') + 3);
                             string vid = vSubstring.Substring(vSubstring.IndexOf('_') + 1);
                             string pSubstring = Regex.Replace(vid.Substring(0, vid.LastIndexOf('_') - 4), "&PROD", "");
-                            string description = Regex.Replace(pSubstring, "_", " "); ;
+                            string description = Regex.Replace(pSubstring, "_", " ");
                             string connection = "Device Connected";
                             string substring = "lifetime=";
                             string timeSubstring = xml2003.Substring(xml2003.IndexOf(substring) + substring.Length);
